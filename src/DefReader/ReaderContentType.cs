@@ -1,0 +1,12 @@
+namespace PriraVio.DefReader
+{
+    public enum ReaderContentType
+    {
+        Empty,
+        Value,
+        ChildStart,
+        ChildEnd,
+        ChildEmpty,
+        Method
+    }
+}

@@ -1,0 +1,8 @@
+namespace PriraVio.Threading
+{
+    public struct LoopRange
+    {
+        public int start;
+        public int end;
+    }
+}

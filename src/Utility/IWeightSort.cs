@@ -1,0 +1,7 @@
+namespace PriraVio.Utility
+{
+    public interface IWeightSort
+    {
+        float Weight { get; }
+    }
+}

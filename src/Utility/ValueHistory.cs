@@ -1,0 +1,78 @@
+namespace PriraVio.Utility
+{
+	public class ValueHistory<T>
+	{
+		public Interval[] intervals;
+		public System.Func<T[], T> func_sum;
+
+		public ValueHistory(System.Func<T[], T> func_sum, params int[] intervals)
+		{
+			this.intervals = new Interval[intervals.Length];
+			this.func_sum = func_sum;
+			for (int i = 0; i < intervals.Length; i++)
+				this.intervals[i] = new Interval(intervals[i]);
+		}
+		public ValueHistory(System.Func<T[], T> func_sum, params Interval[] intervals)
+		{
+			this.intervals = intervals;
+			this.func_sum = func_sum;
+		}
+
+		public void Write(T value)
+		{
+			for (int i = 0; i < intervals.Length; i++)
+			{
+				if (!intervals[i].Write(value))
+					break;
+				value = func_sum(intervals[i].values);
+			}
+		}
+		public T[] GetInterval(int id)
+		{
+			T[] data = new T[intervals[id].values.Length];
+			int i = 0;
+			for (int t = intervals[id].last; t < intervals[id].values.Length; t++)
+				data[i++] = intervals[id].values[t];
+			for(int t = 0; t < intervals[id].last; t++)
+				data[i++] = intervals[id].values[t];
+			return data;
+		}
+		public class Interval
+		{
+			public T[] values;
+			public int last;
+
+			public Interval(int length)
+			{
+				values = new T[length];
+				last = 0;
+			}
+			public Interval(T[] values, int last)
+			{
+				this.values = values;
+				this.last = last;
+			}
+
+			public bool Write(T value)
+			{
+				values[last++] = value;
+				if (last == values.Length)
+				{
+					last = 0;
+					return true;
+				}
+				return false;
+			}
+			public T GetStep(int id)
+			{
+				return values[(last + id) % values.Length];
+			}
+			public T LastValue()
+			{
+				if (last == 0)
+					return values[values.Length - 1];
+				return values[last - 1];
+			}
+		}
+	}
+}
