@@ -296,7 +296,7 @@ namespace PriraVio.DefReader {
             for (int i = 0; i < length; i++) {
                 DefValueArray arr = new DefValueArray();
                 arr.File = File;
-                arr.SetData(stream);
+                arr.SetData(stream, methods);
                 Children.Add(arr);
             }
         }

@@ -17,7 +17,7 @@ namespace PriraVio.DefReader {
             else if (!HasConstants(text))
                 return text;
             else
-                return new DefValueConstants(text, constants).result.ToString();
+                return new DefValueConstants(text + "\n", constants).result.ToString(); // each piece drops its last character, the line end before a #
         }
         static bool HasConstants(string text) {
             for (int i = 0; i < text.Length; i++)

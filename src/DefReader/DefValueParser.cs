@@ -43,7 +43,7 @@ namespace PriraVio.DefReader {
             DefValueParser reader = new DefValueParser(text, file_name, trim_value, methods, constants);
             return reader.parent;
         }
-        /// <summary>WARNING: Reading methods will not work</summary>
+        /// <summary>Reads the Defs written by <see cref="DefValueArray.GetData"/>; custom methods are found in <paramref name="methods"/></summary>
         public static DefValueArray Get(IO.ReadingStream stream, string file_name, IMethodCustom[] methods = null) {
             DefValueArray reader = new DefValueArray(file_name, 0, file_name);
             reader.SetData(stream, methods);

@@ -26,7 +26,7 @@ namespace PriraVio.DefReader {
 
         public void GetNextContent() {
             content.Invalidate();
-            while (!Finished && Current_content == ReaderContentType.None)
+            while (!Finished && Current_content == ReaderContentType.Empty)
                 ReadNext();
         }
 
@@ -53,13 +53,15 @@ namespace PriraVio.DefReader {
                         content.end = pos - 1;
                         if (content.start == -1)
                             content.Invalidate();
-                        else if (Current_content == ReaderContentType.None)
+                        else if (Current_content == ReaderContentType.Empty)
                             Current_content = ReaderContentType.ChildEmpty;
                         break;
                     }
                 case '=': {
                         if (Current_content == ReaderContentType.Value)
                             ThrowException("Equal is declared several times. Did you miss semicolon?");
+                        if (content.start == -1)
+                            content.start = pos;
                         ReadToTheTarget(';');
                         content.end = pos - 1;
                         Current_content = ReaderContentType.Value;

@@ -21,7 +21,7 @@ namespace PriraVio.Image
                 Content = new AtlasRectangle(0, 0, image.Width, image.Height);
 
                 Colors = new Rgba32[image.Width * image.Height];
-                image.CopyPixelDataTo<Rgba32>(Colors);
+                image.CopyPixelDataTo(Colors);
             }
         }
         public Texture(Stream stream) {
@@ -31,7 +31,7 @@ namespace PriraVio.Image
                 Content = new AtlasRectangle(0, 0, image.Width, image.Height);
 
                 Colors = new Rgba32[image.Width * image.Height];
-                image.CopyPixelDataTo<Rgba32>(Colors);
+                image.CopyPixelDataTo(Colors);
             }
         }
         public Texture(int width, int height) {

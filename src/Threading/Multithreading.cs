@@ -5,7 +5,16 @@ namespace PriraVio.Threading
 	public class ActionReference
 	{
 		private System.Action? action;
-		public bool In_progress { get { return !Monitor.TryEnter(this); } }
+		public bool In_progress
+		{
+			get
+			{
+				if (!Monitor.TryEnter(this))
+					return true;
+				Monitor.Exit(this);
+				return false;
+			}
+		}
 		public bool Finished { get { return action == null; } }
 		#region // public
 		public ActionReference(System.Action action)

@@ -1,0 +1,57 @@
+using System.Collections.Concurrent;
+using System.Threading;
+
+namespace PriraVio.Threading
+{
+	public class ThreadWorkers : System.IDisposable
+	{
+		private BlockingCollection<ActionReference> queue;
+		private Thread[] threads;
+		#region // public
+		public ThreadWorkers(int threads_count)
+		{
+			queue = new BlockingCollection<ActionReference>();
+			threads = new Thread[threads_count];
+			for (int i = 0; i < threads_count; i++)
+			{
+				threads[i] = new Thread(Work);
+				threads[i].IsBackground = true;
+				threads[i].Start();
+			}
+		}
+		public ActionReference Add(System.Action action)
+		{
+			ActionReference reference = new ActionReference(action);
+			queue.Add(reference);
+			return reference;
+		}
+		/// <summary>Runs action on ranges covering 0..total, on the workers and this thread; returns when all ran</summary>
+		public void Loop(int total, System.Action<LoopRange> action)
+		{
+			LockInt counter = new LockInt();
+			counter.total = total;
+			counter.threads_count = threads.Length + 1;
+			System.Action run = () =>
+			{
+				for (LoopRange range = counter.GetLoopRange(); range.start < range.end; range = counter.GetLoopRange())
+					action(range);
+			};
+			ActionReference[] references = new ActionReference[threads.Length];
+			for (int i = 0; i < references.Length; i++)
+				references[i] = Add(run);
+			run();
+			for (int i = 0; i < references.Length; i++)
+				references[i].Complete(null);
+		}
+		public void Dispose()
+		{
+			queue.CompleteAdding();
+		}
+		#endregion
+		private void Work()
+		{
+			foreach (ActionReference reference in queue.GetConsumingEnumerable())
+				reference.Invoke();
+		}
+	}
+}
