@@ -185,6 +185,7 @@ namespace PriraVio.Tests
             writer.trim = true;
             writer.WriteDefinition("D");
             writer.WriteValue("s", "1");
+            writer.WriteValueSpaceless("t", "2");
             writer.WriteValueArray("arr", new object[] { 1, 2, 3 }, 2);
             writer.WriteDefinitionWithValueSignleLine("E", "e", "5");
             writer.ExitDefinition();
@@ -197,6 +198,7 @@ namespace PriraVio.Tests
             Assert.Equal(Text(tree.GetChild("A")), Text(back.GetChild("A")));
             Assert.Equal("A,C,D,F,G", Names(back));
             Assert.Equal(new[] { 1, 2, 3 }, back.GetChild("D").GetIntArray("arr", null));
+            Assert.Equal(3, back.GetChild("D").GetInt("s", 0) + back.GetChild("D").GetInt("t", 0));
             Assert.Equal(5, back.GetChild("D:E").GetInt("e", 0));
         }
 
