@@ -6,18 +6,14 @@ namespace PriraVio.Threading
 	public class ThreadWorkers : System.IDisposable
 	{
 		private BlockingCollection<ActionReference> queue;
-		private Thread[] threads;
+		private int threads_count;
 		#region // public
 		public ThreadWorkers(int threads_count)
 		{
 			queue = new BlockingCollection<ActionReference>();
-			threads = new Thread[threads_count];
+			this.threads_count = threads_count;
 			for (int i = 0; i < threads_count; i++)
-			{
-				threads[i] = new Thread(Work);
-				threads[i].IsBackground = true;
-				threads[i].Start();
-			}
+				new Thread(Work) { IsBackground = true }.Start();
 		}
 		public ActionReference Add(System.Action action)
 		{
@@ -30,13 +26,13 @@ namespace PriraVio.Threading
 		{
 			LockInt counter = new LockInt();
 			counter.total = total;
-			counter.threads_count = threads.Length + 1;
+			counter.threads_count = threads_count + 1;
 			System.Action run = () =>
 			{
 				for (LoopRange range = counter.GetLoopRange(); range.start < range.end; range = counter.GetLoopRange())
 					action(range);
 			};
-			ActionReference[] references = new ActionReference[threads.Length];
+			ActionReference[] references = new ActionReference[threads_count];
 			for (int i = 0; i < references.Length; i++)
 				references[i] = Add(run);
 			run();

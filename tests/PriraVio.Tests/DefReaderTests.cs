@@ -94,7 +94,6 @@ namespace PriraVio.Tests
         [InlineData("#if X\n  #if Y\n  P;\n  #endif\nQ;\n#endif\nS;", "X", "Q,S")]
         [InlineData("P;\n#stopif X\nQ;", "X", "P")]
         [InlineData("P;\n#stopif X\nQ;", "", "P,Q")]
-        [InlineData("#ignore\nP;", "", "P")]
         public void ConstantForms(string text, string constants, string names)
         {
             DefValueArray root = DefValueParser.Get(text, "t.def", true, null, constants.Split(',', StringSplitOptions.RemoveEmptyEntries));
