@@ -11,7 +11,7 @@ namespace PriraVio.DefReader {
         public static DefValue Get(string line) {
             DefValue val = new DefValue();
             if (line.Contains("=")) {
-                string[] content = line.Split('=');
+                string[] content = line.Split('=', 2);
                 val.name = content[0].Trim();
                 val.value = content[1].Trim();
             }

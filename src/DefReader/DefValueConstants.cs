@@ -17,7 +17,7 @@ namespace PriraVio.DefReader {
             else if (!HasConstants(text))
                 return text;
             else
-                return new DefValueConstants(text + "\n", constants).result.ToString(); // each piece drops its last character, the line end before a #
+                return new DefValueConstants(text + "\n", constants).result.ToString(); // a directive on the last line ends at a line end too
         }
         static bool HasConstants(string text) {
             for (int i = 0; i < text.Length; i++)
@@ -30,16 +30,16 @@ namespace PriraVio.DefReader {
             for (int pos = start; pos < end;) {
                 if (text[pos] == '#') {
                     if (NextReads(text, pos, Const_if)) {
-                        if (start_pos < pos - 1)
-                            result.Append(text.Slice(start_pos, pos - 1 - start_pos));
+                        if (start_pos < pos)
+                            result.Append(text.Slice(start_pos, pos - start_pos));
                         //1- Check constants
                         pos = ChooseOption(text, pos + Const_if.Length);
                         //2- Copy content from constants
                         start_pos = pos;
                     } else if (NextReads(text, pos, Const_stopif)) {
                         //Copy until constants
-                        if (start_pos < pos - 1)
-                            result.Append(text.Slice(start_pos, pos - 1 - start_pos));
+                        if (start_pos < pos)
+                            result.Append(text.Slice(start_pos, pos - start_pos));
 
                         //Check constant stop
                         start_pos = GetNextLine(text, pos + Const_stopif.Length);
@@ -51,8 +51,8 @@ namespace PriraVio.DefReader {
                     pos++;
             }
 
-            if (start_pos < end - 1)
-                result.Append(text.Slice(start_pos, end - 1 - start_pos));
+            if (start_pos < end)
+                result.Append(text.Slice(start_pos, end - start_pos));
         }
         static bool NextReads(ReadOnlySpan<char> text, int pos, string value) {
             for (int i = 0; i < value.Length; i++) {
@@ -118,7 +118,7 @@ namespace PriraVio.DefReader {
                         else count--;
                     } else if (NextReads(text, pos, Const_if))
                         count++;
-                    else if (count == 0)
+                    else if (count == 0 && (NextReads(text, pos, Const_else) || NextReads(text, pos, Const_elif)))
                         return pos;
                 }
             return pos;

@@ -43,7 +43,7 @@ namespace PriraVio.DefReader
         public string ExtractText(string text)
         {
             ReadContent(text, true);
-            return string_builder.ToString();
+            return string_builder.ToString().TrimEnd(); // the spaces before a comment
         }
 
         // DefValueReaderContent: Local Methods
@@ -60,6 +60,7 @@ namespace PriraVio.DefReader
 
             for (int i = start; i <= actual_end; i++)
             {
+                if (comment && text[i] != '\n') continue; // the rest of the line is a comment
                 switch (text[i])
                 {
                     case '\r': continue;

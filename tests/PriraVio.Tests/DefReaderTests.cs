@@ -52,6 +52,7 @@ namespace PriraVio.Tests
             Assert.Equal("two words", root.GetChild("A").GetString("w", null));
             Assert.Equal("Empty,B", Names(root.GetChild("A")));
             Assert.Equal(2, root.GetChild("A:B").GetInt("x", 0));
+            Assert.Equal(new[] { 1, 2 }, DefValueParser.Get("A // note\n{ v = 1, // one\n 2; }", "t.def").GetChild("A")?.GetIntArray("v", null));
         }
 
         [Fact]
@@ -94,6 +95,9 @@ namespace PriraVio.Tests
         [InlineData("#if X\n  #if Y\n  P;\n  #endif\nQ;\n#endif\nS;", "X", "Q,S")]
         [InlineData("P;\n#stopif X\nQ;", "X", "P")]
         [InlineData("P;\n#stopif X\nQ;", "", "P,Q")]
+        [InlineData("#if X\nc = #fff;\n#endif\nS;", "", "S")]
+        [InlineData("#if X\nA { c = #fff; }\n#endif\nS;", "X", "A,S")]
+        [InlineData("P; // note\n#if X\nQ;\n#endif\nS;", "X", "P,Q,S")]
         public void ConstantForms(string text, string constants, string names)
         {
             DefValueArray root = DefValueParser.Get(text, "t.def", true, null, constants.Split(',', StringSplitOptions.RemoveEmptyEntries));
@@ -151,6 +155,7 @@ namespace PriraVio.Tests
             Assert.Equal(new[] { 0.5f, 2f }, x.GetFloatArray("fa", null));
             Assert.Equal(new[] { 1, 2, 3, 1, 3, 5, 7 }, x.GetIntArrayParsed("p", null));
             Assert.Equal(42, x.GetInt("missing", 42));
+            Assert.Equal("r=1.2.5", DefValue.Get("p = r=1.2.5").value);
         }
 
         [Fact]
