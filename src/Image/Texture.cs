@@ -50,6 +50,8 @@ namespace PriraVio.Image
         public void Save(string path) {
             lock (this) {
                 if (path_saved != null) {
+                    if (Path.GetFullPath(path) == Path.GetFullPath(path_saved))
+                        return; // already saved there
                     if (File.Exists(path))
                         File.Delete(path);
                     File.Copy(path_saved, path);

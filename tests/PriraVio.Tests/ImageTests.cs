@@ -60,6 +60,7 @@ namespace PriraVio.Tests
             texture.Save(second);
             texture.Colors[0] = red;
             texture.Save(third);
+            texture.Save(second);
             Assert.Equal(File.ReadAllBytes(second), File.ReadAllBytes(third));
         }
 
