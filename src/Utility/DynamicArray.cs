@@ -60,7 +60,7 @@ namespace PriraVio.Utility
         {
             if (offset + add_items.Length >= items.Length)
             {
-                Expand((count + add_items.Length) * 2);
+                Expand((offset + add_items.Length) * 2);
             }
 
             add_items.CopyTo(items, offset);
@@ -119,12 +119,15 @@ namespace PriraVio.Utility
         {
             lock (this)
             {
+                // The removed item moves to the freed slot, so GetNext reuses it.
+                T removed = items[i];
                 count--;
 
                 for (; i < count; i++)
                 {
                     items[i] = items[i + 1];
                 }
+                items[count] = removed;
             }
         }
 

@@ -89,7 +89,11 @@ namespace PriraVio.Utility
                 }
                 else
                 {
+                    // Only the operand is negated: the terms after it are read once it is.
+                    Operation prev_operation = state.operation;
+                    state.operation = Operation.Div;
                     number = GetNext(state);
+                    state.operation = prev_operation;
                 }
 
                 // Subtraction becomes adding this negated operand.
@@ -368,11 +372,19 @@ namespace PriraVio.Utility
                         state.Invalidate("Invalid e notation");
                         break;
                     }
+                    int e_at = state.pos;
                     state.pos++;
                     // The exponent is read as a float and applied as a power of ten. 2e3 gives
                     // 2000 and stays an int.
                     float e_num = (float)ReadNumber(state, true);
                     value *= (float)Math.Pow(10, e_num);
+
+                    if (decimal_at != -1)
+                    {
+                        // The exponent holds no fraction digits, so decimal_at follows it: 1.5e3
+                        // gives 1500.
+                        decimal_at += state.pos - e_at;
+                    }
 
                     break;
                 }

@@ -174,7 +174,7 @@ namespace PriraVio.Utility
                 Expand(Math.Max(this.items.Length * 2, count + items.count));
             }
 
-            for (int i = 0; i < items.count; i++)
+            for (int i = 0, length = items.count; i < length; i++)
             {
                 this.items[count++] = items[i];
             }
@@ -187,7 +187,7 @@ namespace PriraVio.Utility
                 Expand(Math.Max(this.items.Length * 2, count + items.Count));
             }
 
-            for (int i = 0; i < items.Count; i++)
+            for (int i = 0, length = items.Count; i < length; i++)
             {
                 this.items[count++] = items[i];
             }
@@ -195,13 +195,15 @@ namespace PriraVio.Utility
 
         public virtual void RemoveAt(int i)
         {
-            // Later items shift left. The old last slot keeps its value.
+            // Later items shift left. The removed item moves to the old last slot.
+            T removed = items[i];
             count--;
 
             for (; i < count; i++)
             {
                 items[i] = items[i + 1];
             }
+            items[count] = removed;
         }
         public virtual void Remove(T item)
         {

@@ -6,7 +6,7 @@ namespace PriraVio.Utility
 		{
 			for (int i = start + 1; i < end; i++)
 			{
-				for (int j = i; j > 0 && smaller(items[j], items[j - 1]); j--)
+				for (int j = i; j > start && smaller(items[j], items[j - 1]); j--)
 				{
 					(items[j], items[j - 1]) = (items[j - 1], items[j]);
 				}

@@ -69,14 +69,14 @@ namespace PriraVio.Utility
 				if (tasks[i].IsCompleted)
 					tasks.RemoveAt(i);
 			}
-			if((DateTime.Now - last_pinged).Seconds > ping_seconds)
+			if((DateTime.Now - last_pinged).TotalSeconds > ping_seconds)
 				Ping();
 			switch(state)
 			{
 				case State.Idle: UpdateIdle(); break;
 				case State.Reading: UpdateRead(); break;
 			}
-			if((DateTime.Now - last_ping).Seconds > ping_expiration_seconds)
+			if((DateTime.Now - last_ping).TotalSeconds > ping_expiration_seconds)
 			{
 				Socket.Close();
 			}
@@ -112,7 +112,7 @@ namespace PriraVio.Utility
 			last_ping = DateTime.Now;
 			int read_length = data_length < Socket.Available ? data_length : Socket.Available;
 			data_length -= read_length;
-			Span<byte> new_data = stackalloc byte[read_length];
+			Span<byte> new_data = new byte[read_length];
 			Socket.Receive(new_data);
 			data.Add(new_data);
 			if (data_length > 0)

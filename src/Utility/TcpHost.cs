@@ -37,6 +37,8 @@ namespace PriraVio.Utility
 		public void Dispose()
 		{
 			Disconnect().Wait();
+			for (int i = 0; i < sockets.Count; i++)
+				sockets[i].Socket.Close();
 			tcp.Stop();
 		}
 

@@ -46,6 +46,7 @@ namespace PriraVio.Utility
 			}
 			else if(connection_task == null)
 			{
+				tcp.Close();
 				tcp = new TcpClient();
 				connection_task = tcp.ConnectAsync(ip, port);
 			}

@@ -58,7 +58,7 @@ namespace PriraVio.Utility
 		}
 		public bool CompatibleVersion(Version version)
 		{
-			return Major >= version.Major && Minor >= version.Minor;
+			return Major > version.Major || Major == version.Major && Minor >= version.Minor;
 		}
 
 		public static bool operator <(Version a, Version b)

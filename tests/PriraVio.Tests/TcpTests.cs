@@ -56,6 +56,18 @@ namespace PriraVio.Tests
             Assert.Equal("to host", at_host);
             Assert.Equal("to user", at_user);
             Assert.NotNull(connection);
+
+            // A large message waits on the host's socket, then is read on a thread with a small stack
+            string large = new string('x', 4 << 20);
+            user.Send(Message(large));
+            for (int i = 0; i < 50; i++)
+            {
+                user.Update();
+                Thread.Sleep(10);
+            }
+            Thread updates = new Thread(() => Pump(host, user, () => at_host == large), 256 * 1024);
+            updates.Start();
+            updates.Join();
         }
 
         [Fact]

@@ -31,6 +31,8 @@ namespace PriraVio.Tests
         [InlineData("(7)/2", 3.5f)]
         [InlineData("1.5f*2", 3f)]
         [InlineData("2e3", 2000f)]
+        [InlineData("1.5e3", 1500f)]
+        [InlineData("10 - (1) + 5", 14f)]
         [InlineData("3*-2", -6f)]
         [InlineData("abc", 0f)]
         [InlineData("1/0", 0f)]
@@ -58,6 +60,8 @@ namespace PriraVio.Tests
             GrowArrayRead<int> read = array.GetReadOnly();
             array.Add(4);
             Assert.Equal(4, read[read.Count - 1]);
+            array.Add(array);
+            Assert.Equal(new[] { 9, 7, 1, 4, 9, 7, 1, 4 }, array.ToArray());
         }
 
         [Fact]
@@ -69,6 +73,8 @@ namespace PriraVio.Tests
             Assert.Same(first, lists.GetNext());
             lists.GetNext();
             Assert.NotNull(lists.GetNext());
+            lists.RemoveSafeAt(0);
+            Assert.NotSame(lists.GetLast(), lists.GetNext());
 
             DynamicArray<int> ints = new DynamicArray<int>(2);
             ints.Insert(new[] { 1, 2 }, 0);
@@ -80,6 +86,8 @@ namespace PriraVio.Tests
             DynamicArray<int> copy = new DynamicArray<int>();
             ints.CopyTo(copy, 1, 3);
             Assert.Equal(new[] { 0, 5 }, copy.ToArray());
+            copy.Insert(new[] { 9 }, 20);
+            Assert.Equal(9, copy[20]);
         }
 
         [Fact]
@@ -96,6 +104,8 @@ namespace PriraVio.Tests
             int[] small = { 3, 1, 2 };
             InsertionSort.Sort(small, 0, 3, (a, b) => a < b);
             Assert.Equal(new[] { 1, 2, 3 }, small);
+            InsertionSort.Sort(small, 1, 3, (a, b) => a > b);
+            Assert.Equal(new[] { 1, 3, 2 }, small);
         }
 
         [Fact]
@@ -224,6 +234,7 @@ namespace PriraVio.Tests
             Assert.True(version >= new Version(1, 2, 3) && version <= new Version(1, 2, 4));
             Assert.True(version.SameVersion(new Version(1, 2, 9)));
             Assert.False(version.CompatibleVersion(new Version(1, 3, 0)));
+            Assert.True(new Version(2, 0, 0).CompatibleVersion(new Version(1, 5, 0)));
             Assert.Equal(1u, new Version(17, 0, 0).Major);
         }
     }
