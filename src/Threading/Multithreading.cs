@@ -25,9 +25,15 @@ namespace PriraVio.Threading
 		{
 			if(Monitor.TryEnter(this))
 			{
-				action?.Invoke();
-				action = null;
-				Monitor.Exit(this);
+				try
+				{
+					action?.Invoke();
+				}
+				finally
+				{
+					action = null;
+					Monitor.Exit(this);
+				}
 			}
 		}
 		public void Complete(System.Action wait_action)
