@@ -2,59 +2,59 @@ namespace PriraVio.Utility
 {
 	public static class QuickSort
 	{
-		public static void Sort<T>(T[] settings, int start, int end, System.Func<T,T,bool> smaller)
+		public static void Sort<T>(T[] items, int start, int end, System.Func<T,T,bool> smaller)
 		{
 			if(start < end)
 			{
-				int pi = Partition(settings, start, end, smaller);
-				Sort(settings, start, pi, smaller);
-				Sort(settings, pi + 1, end, smaller);
+				int pi = Partition(items, start, end, smaller);
+				Sort(items, start, pi, smaller);
+				Sort(items, pi + 1, end, smaller);
 			}
 		}
 
-		public static int Partition<T>(T[] settings, int start, int end, System.Func<T,T,bool> smaller)
+		public static int Partition<T>(T[] items, int start, int end, System.Func<T,T,bool> smaller)
 		{
-			var pivot = settings[start + ((end - start) / 2)];
+			var pivot = items[start + ((end - start) / 2)];
 			start = start - 1;
 			end = end + 1;
 			while (true) 
 			{
 				start++;
-				while (smaller(settings[start], pivot)) start ++;
+				while (smaller(items[start], pivot)) start ++;
 				end--;
-				while (end >= 0 && smaller(pivot, settings[end])) end --;
+				while (end >= 0 && smaller(pivot, items[end])) end --;
 				if (start >= end) return end;
-				var temp = settings[start];
-				settings[start] = settings[end];
-				settings[end] = temp;
+				var temp = items[start];
+				items[start] = items[end];
+				items[end] = temp;
 			}
 		}
 
-		public static void Sort<T,R>(T[] settings, R[] complimentary, int start, int end, System.Func<T,T,bool> smaller)
+		public static void Sort<T,R>(T[] items, R[] complimentary, int start, int end, System.Func<T,T,bool> smaller)
 		{
 			if(start < end)
 			{
-				int pi = Partition<T,R>(settings, complimentary, start, end, smaller);
-				Sort(settings, complimentary, start, pi, smaller);
-				Sort(settings, complimentary, pi + 1, end, smaller);
+				int pi = Partition<T,R>(items, complimentary, start, end, smaller);
+				Sort(items, complimentary, start, pi, smaller);
+				Sort(items, complimentary, pi + 1, end, smaller);
 			}
 		}
 
-		public static int Partition<T,R>(T[] settings, R[] complimentary, int start, int end, System.Func<T,T,bool> smaller)
+		public static int Partition<T,R>(T[] items, R[] complimentary, int start, int end, System.Func<T,T,bool> smaller)
 		{
-			var pivot = settings[start + ((end - start) / 2)];
+			var pivot = items[start + ((end - start) / 2)];
 			start = start - 1;
 			end = end + 1;
 			while (true) 
 			{
 				start++;
-				while (smaller(settings[start], pivot)) start ++;
+				while (smaller(items[start], pivot)) start ++;
 				end--;
-				while (smaller(pivot, settings[end])) end --;
+				while (smaller(pivot, items[end])) end --;
 				if (start >= end) return end;
-				var temp = settings[start];
-				settings[start] = settings[end];
-				settings[end] = temp;
+				var temp = items[start];
+				items[start] = items[end];
+				items[end] = temp;
 				var temp2 = complimentary[start];
 				complimentary[start] = complimentary[end];
 				complimentary[end] = temp2;
