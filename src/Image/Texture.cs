@@ -94,7 +94,7 @@ namespace PriraVio.Image
                 if (check) break;
                 Content.x++;
             }
-            Offset.X += (float)(Content.x - last_pos) / 2f;
+            Offset.X += (Content.x - last_pos) / 2f;
             last_pos = Content.x2;
             while (Content.x2 > Content.x) {
                 bool check = false;
@@ -106,7 +106,7 @@ namespace PriraVio.Image
                 if (check) break;
                 Content.x2--;
             }
-            Offset.X -= (float)(last_pos - Content.x2) / 2f;
+            Offset.X -= (last_pos - Content.x2) / 2f;
 
             last_pos = Content.y;
 
@@ -120,7 +120,7 @@ namespace PriraVio.Image
                 if (check) break;
                 Content.y++;
             }
-            Offset.Y += (float)(Content.y - last_pos) / 2f;
+            Offset.Y += (Content.y - last_pos) / 2f;
             last_pos = Content.y2;
             while (Content.y2 > Content.y) {
                 bool check = false;
@@ -132,7 +132,7 @@ namespace PriraVio.Image
                 if (check) break;
                 Content.y2--;
             }
-            Offset.Y -= (float)(last_pos - Content.y2) / 2f;
+            Offset.Y -= (last_pos - Content.y2) / 2f;
         }
     }
 }

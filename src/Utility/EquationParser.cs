@@ -165,8 +165,7 @@ namespace PriraVio.Utility
                 return SmartNumber.Get();
             }
 
-            //int to make faster, less easy to read, but works
-            if (state.Finished || (int)state.operation > (int)operation)
+            if (state.Finished || state.operation > operation)
             {
                 if (!state.Finished)
                 {
