@@ -103,7 +103,6 @@ namespace PriraVio.Utility
             else if (c == '(')
             {
                 state.pos++;
-                c = state.Text[state.pos];
 
                 //The code inside parenthesis supports it's own type conversions
                 //The parenthesis itsef, might also have a conversion after it, default is float
