@@ -119,15 +119,8 @@ namespace PriraVio.Utility
         {
             lock (this)
             {
-                // The removed item moves to the freed slot, so GetNext reuses it.
-                T removed = items[i];
-                count--;
-
-                for (; i < count; i++)
-                {
-                    items[i] = items[i + 1];
-                }
-                items[count] = removed;
+                // RemoveAt moves the removed item to the freed slot, so GetNext reuses it.
+                RemoveAt(i);
             }
         }
 
